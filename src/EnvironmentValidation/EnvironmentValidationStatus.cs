@@ -1,0 +1,9 @@
+namespace Briretro.BLL.EnvironmentValidation
+{
+    public enum EnvironmentValidationStatus
+    {
+        Success,
+        Warning,
+        Failed
+    }
+}

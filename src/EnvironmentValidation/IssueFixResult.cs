@@ -1,0 +1,6 @@
+namespace Briretro.BLL.EnvironmentValidation
+{
+    public class IssueFixResult
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Briretro.BLL.Timerjobs
+{
+    public interface IMeldeviaTimerJobRepository
+    {
+        IEnumerable<MeldeviaTimerJob> GetInformations();
+    }
+}
