@@ -51,6 +51,7 @@ namespace Briretro.BLL.ADSync
             _sqlSettingsManager = sqlSettingsManager;
             _adClientFactory = adClientFactory;
             _appSettingsManager = appSettingsManager;
+            BaseGraphUrl = appSettingsManager.GetAppSetting("GraphGroupsUrl") ?? BaseGraphUrl;
             _deltaSyncTimeout = ReadConfigDeltaSyncTimeout();
         }
 
