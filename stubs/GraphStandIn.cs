@@ -83,7 +83,7 @@ namespace Briretro.Stubs
             {
                 return (401, Error("InvalidAuthenticationToken"));
             }
-            var directory = JsonConvert.DeserializeObject<Dictionary<string, DirectoryGroup>>(File.ReadAllText(_directoryFile));
+            var directory = Parse(File.ReadAllText(_directoryFile));
             if (segments[^1] == "delta")
             {
                 return (200, Delta(directory, request.Url));
@@ -102,7 +102,7 @@ namespace Briretro.Stubs
             var token = (query["$skiptoken"] ?? query["$deltatoken"])?.Split('.');
             var baseline = token == null
                 ? new Dictionary<string, DirectoryGroup>()
-                : JsonConvert.DeserializeObject<Dictionary<string, DirectoryGroup>>(Encoding.UTF8.GetString(Convert.FromBase64String(token[0])));
+                : Parse(Encoding.UTF8.GetString(Convert.FromBase64String(token[0])));
             var page = query["$skiptoken"] == null ? 0 : int.Parse(token[1]);
             var changes = Changes(baseline, directory);
             var link = url.GetLeftPart(UriPartial.Path);
@@ -173,6 +173,11 @@ namespace Briretro.Stubs
         private static object Error(string code)
         {
             return new { error = new { code } };
+        }
+
+        private static Dictionary<string, DirectoryGroup> Parse(string json)
+        {
+            return JsonConvert.DeserializeObject<Dictionary<string, DirectoryGroup>>(json);
         }
 
         private static string Encode(Dictionary<string, DirectoryGroup> directory)
