@@ -90,7 +90,7 @@ namespace Briretro.Stubs
             }
             if (segments[^1] == "transitiveMembers" && directory.ContainsKey(segments[^2]))
             {
-                return (200, new { value = TransitiveMembers(directory, segments[^2]) });
+                return (200, TransitiveMembers(directory, segments[^2], request.Url));
             }
             return (404, Error("Request_ResourceNotFound"));
         }
@@ -143,7 +143,8 @@ namespace Briretro.Stubs
             return changes;
         }
 
-        private static IEnumerable<JObject> TransitiveMembers(Dictionary<string, DirectoryGroup> directory, string groupId)
+        // A skip token holds the page to give
+        private static JObject TransitiveMembers(Dictionary<string, DirectoryGroup> directory, string groupId, Uri url)
         {
             var found = new List<string>();
             var pending = new Queue<string>(directory[groupId].Members);
@@ -156,7 +157,13 @@ namespace Briretro.Stubs
                     directory.GetValueOrDefault(id)?.Members.ForEach(pending.Enqueue);
                 }
             }
-            return found.Select(id => Member(id, directory.Keys));
+            var page = int.Parse(HttpUtility.ParseQueryString(url.Query)["$skiptoken"] ?? "0");
+            var result = new JObject { ["value"] = new JArray(found.Skip(page * PageSize).Take(PageSize).Select(id => Member(id, directory.Keys))) };
+            if ((page + 1) * PageSize < found.Count)
+            {
+                result["@odata.nextLink"] = $"{url.GetLeftPart(UriPartial.Path)}?$skiptoken={page + 1}";
+            }
+            return result;
         }
 
         private static JObject Member(string id, IEnumerable<string> groupIds)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Briretro.BLL.ADSync;
 using Briretro.BLL.IoC;
 using Briretro.BLL.Managers;
@@ -26,6 +27,7 @@ namespace Briretro.BLL.Tests
 
         private readonly string _directoryFile = Path.GetTempFileName();
         private readonly UnitOfWork _unitOfWork = TestDatabase.Create();
+        private readonly TestLogger _logger = new TestLogger();
         private readonly SqlSettingsManager _settings;
         private readonly GraphStandIn _graph;
         private readonly ADGroupSynchronizer _synchronizer;
@@ -59,7 +61,7 @@ namespace Briretro.BLL.Tests
                 ["DeltaSyncRetryLimit"] = "2"
             });
             Ioc.Register<IAppSettingsManager>(appSettings);
-            _synchronizer = new ADGroupSynchronizer(new ConsoleLogger(), _unitOfWork, _settings, new ADClientFactory(appSettings), appSettings);
+            _synchronizer = new ADGroupSynchronizer(_logger, _unitOfWork, _settings, new ADClientFactory(appSettings), appSettings);
         }
 
         public void Dispose()
@@ -125,6 +127,22 @@ namespace Briretro.BLL.Tests
             Assert.Null(_settings.GetSettings(ADGroupSynchronizer.SettingNameForCurrentDeltaRetry));
         }
 
+        [Fact]
+        public void AGroupRemovedBetweenPagesOfItsTransitiveMembersEndsTheirFetch()
+        {
+            WriteDirectory("a1: { displayName: 'Sales', members: [b1, b2, a2] }, a2: { displayName: 'Nordic', members: [b3] }");
+            _logger.OnInfo = message =>
+            {
+                if (message.EndsWith("transient memberships"))
+                {
+                    WriteDirectory("a2: { displayName: 'Nordic', members: [b3] }");
+                }
+            };
+
+            Assert.True(Task.Run(_synchronizer.SyncronizeAllUsers).Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("1-11 1-12 2-13", Memberships());
+        }
+
         private static Guid Id(char kind, int number)
         {
             return Guid.Parse($"{kind}0000000-0000-0000-0000-00000000000{number}");
@@ -144,6 +162,28 @@ namespace Briretro.BLL.Tests
         {
             return string.Join(" ", _unitOfWork.GetRepository<PrincipalGrouping>().Query()
                 .Select(x => x.Groups_PrincipalID + "-" + x.Members_PrincipalID).OrderBy(x => x));
+        }
+
+        private class TestLogger : ILogger
+        {
+            public Action<string> OnInfo { get; set; }
+
+            public void Info(string message)
+            {
+                OnInfo?.Invoke(message);
+            }
+
+            public void Warn(string message)
+            {
+            }
+
+            public void Warn(string message, Exception exception)
+            {
+            }
+
+            public void Error(string message, Exception exception)
+            {
+            }
         }
 
         public class PrincipalGrouping

@@ -285,6 +285,7 @@ namespace Briretro.BLL.ADSync
                                         else if (response.StatusCode == HttpStatusCode.NotFound)
                                         {
                                             _logger.Warn("Group not found when fetching members", e);
+                                            break;
                                         }
                                         else
                                         {
