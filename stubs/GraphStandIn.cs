@@ -44,7 +44,7 @@ namespace Briretro.Stubs
                 {
                     context = _listener.GetContext();
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception) // the listener was closed
                 {
                     return;
                 }
