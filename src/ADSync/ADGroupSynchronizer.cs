@@ -165,7 +165,7 @@ namespace Briretro.BLL.ADSync
             return nextUrlSettings;
         }
 
-        private GetGroupDeltaResult ReadGroups(HttpClient httpClient, string currentUrl, List<Guid> databaseGroupIds, out string precedingUrl)
+        private GetGroupDeltaResult ReadGroups(HttpClient httpClient, string currentUrl, List<Guid> databaseGroupIds, out string nextUrl)
         {
             var results = new List<Group>();
             GetGroupDeltaResult getResult;
@@ -190,7 +190,7 @@ namespace Briretro.BLL.ADSync
             }
             results.AddRange(getResult.Value);
 
-            precedingUrl = getResult.DeltaLink ?? getResult.NextLink;
+            nextUrl = getResult.DeltaLink ?? getResult.NextLink;
 
             UpdateGroupsInDatabase(databaseGroupIds, results);
 
@@ -204,7 +204,7 @@ namespace Briretro.BLL.ADSync
 
                 _logger.Info("Setting Url for start of next iteration");
 
-                _sqlSettingsManager.AddOrUpdateSettings(SettingNameForNextDeltaUrl, precedingUrl);
+                _sqlSettingsManager.AddOrUpdateSettings(SettingNameForNextDeltaUrl, nextUrl);
             }
             catch (Exception e)
             {
@@ -261,7 +261,7 @@ namespace Briretro.BLL.ADSync
                         {
                             _logger.Info("Fetching transient members");
                             var transientUrl = $"{BaseGraphUrl}{group.Id}{GraphTransientUsersUrl}";
-                            string transientPrecedingUrl;
+                            string transientNextUrl;
                             GetUserTransientResult transientResult = null;
 
                             var client = _adClientFactory.GetHttpClient(true, "https://graph.microsoft.com");
@@ -270,8 +270,8 @@ namespace Briretro.BLL.ADSync
                             {
                                 try
                                 {
-                                    transientResult = GetTransientMembers(client, group, i, transientUrl, out transientPrecedingUrl);
-                                    transientUrl = transientPrecedingUrl;
+                                    transientResult = GetTransientMembers(client, group, i, transientUrl, out transientNextUrl);
+                                    transientUrl = transientNextUrl;
                                 }
                                 catch (WebException e)
                                 {
@@ -315,7 +315,7 @@ namespace Briretro.BLL.ADSync
             _logger.Info("Groups synchronized");
         }
 
-        private GetUserTransientResult GetTransientMembers(HttpClient httpClient, Group group, int groupIndex, string transientUrl, out string precedingUrl)
+        private GetUserTransientResult GetTransientMembers(HttpClient httpClient, Group group, int groupIndex, string transientUrl, out string nextUrl)
         {
             var results = new List<Member>();
             GetUserTransientResult getResult;
@@ -332,7 +332,7 @@ namespace Briretro.BLL.ADSync
 
             results.AddRange(getResult.Value);
 
-            precedingUrl = getResult.DeltaLink ?? getResult.NextLink;
+            nextUrl = getResult.DeltaLink ?? getResult.NextLink;
 
             _logger.Info("Checking  " + results.Count().ToString() + " transient memberships");
 
