@@ -172,7 +172,7 @@ namespace Briretro.BLL.ADSync
 
             try
             {
-                getResult = SelfRefreshClientHelper.GetRequestAsync<GetGroupDeltaResult>(httpClient, currentUrl);
+                getResult = SelfRefreshClientHelper.GetRequest<GetGroupDeltaResult>(httpClient, currentUrl);
             }
             catch (WebException e)
             {
@@ -322,7 +322,7 @@ namespace Briretro.BLL.ADSync
 
             try
             {
-                getResult = SelfRefreshClientHelper.GetRequestAsync<GetUserTransientResult>(httpClient, transientUrl);
+                getResult = SelfRefreshClientHelper.GetRequest<GetUserTransientResult>(httpClient, transientUrl);
             }
             catch (Exception e)
             {

@@ -8,7 +8,7 @@ namespace Briretro.BLL.Services.Helpers
     public static class SelfRefreshClientHelper
     {
         // A GET with the client's token; an error status throws a WebException carrying the HttpWebResponse
-        public static T GetRequestAsync<T>(HttpClient client, string url)
+        public static T GetRequest<T>(HttpClient client, string url)
         {
             var request = WebRequest.CreateHttp(url);
             request.Headers[HttpRequestHeader.Authorization] = client.DefaultRequestHeaders.Authorization.ToString();
